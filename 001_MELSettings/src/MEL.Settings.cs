@@ -139,6 +139,7 @@ namespace MEL.Settings
                     root = new JavaScriptSerializer().Deserialize<JSON.RootObject>(reader.ReadToEnd());
                 }
 
+                Exists = true;
                 foreach (JSON.Setting outerSetting in root.settings)
                 {
                     // Names not listed are ignored, and a repeated name overwrites the earlier
@@ -197,9 +198,6 @@ namespace MEL.Settings
                 // which also deletes the XML file, then loaded again through the JSON branch.
                 if (System.IO.File.Exists(LauncherSettingsFileOld)) // Old-format settings file exists, we need to convert it to new format...
                 {
-                    // Set before the recursive load so the converted file is reported as existing;
-                    // the JSON branch never changes Exists.
-                    Exists = true;
                     // We need to load file, save it in new format, load again... 
                     XmlDocument doc = new XmlDocument();
                     // A null resolver stops the XML loader from fetching external DTDs or entities
@@ -417,10 +415,8 @@ namespace MEL.Settings
             RegistryKey reg = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             if (startup)
             {
-                // The stored path uses the current working directory, not the executable's
-                // location, so it is only correct when the launcher runs with its own folder as
-                // working directory.
-                reg.SetValue("MELauncher",System.Environment.CurrentDirectory+"\\MELauncher.exe");
+                // The stored path names the program's own folder, whatever the working directory.
+                reg.SetValue("MELauncher",Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MELauncher.exe"));
             }
             else
             {
