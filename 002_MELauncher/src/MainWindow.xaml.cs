@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using MahApps.Metro.Controls;
-using MELauncher.Properties;
 using MEL.Settings;
 using MEL.Locale;
 
@@ -37,7 +36,7 @@ namespace MELauncher
 
             InitializeComponent();
             //load theme
-            string theme = (Settings.Theme == Settings.ThemeType.Classic) ? "Light" : "Dark";
+            string theme = (Settings.Theme == Settings.ThemeType.Light) ? "Light" : "Dark";
             App.Current.Resources.MergedDictionaries.Add(new ResourceDictionary()
 			{
                 Source = new Uri("pack://application:,,,/MaterialDesignThemes.Wpf;component/Themes/MaterialDesignTheme." + theme + ".xaml", UriKind.Absolute)

@@ -116,7 +116,7 @@ namespace MELauncher
                     //silent uninstaller
                     case "/uninstall":
                         removeAll();
-                        break;
+                        return;
                     case "/updated":
                         updated = true;
                         break;
@@ -198,8 +198,8 @@ namespace MELauncher
                     "",//me location
                     "",//me2 location
                     "",//me3 location
-                    Settings.DRMType.None,//drm
-                    Settings.ThemeType.Classic,//theme
+                    Settings.DRMType.NULL,//drm
+                    Settings.ThemeType.Light,//theme
                     "",//lang
                     false,//cont
                     false,//aot

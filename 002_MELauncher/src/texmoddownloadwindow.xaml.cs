@@ -65,7 +65,7 @@ namespace MELauncher
 
             //set theme
             WriteLog("Applying application theme");
-            string theme = (MEL.Settings.Settings.Theme == MEL.Settings.Settings.ThemeType.Classic) ? "Light" : "Dark";
+            string theme = (MEL.Settings.Settings.Theme == MEL.Settings.Settings.ThemeType.Light) ? "Light" : "Dark";
             App.Current.Resources.MergedDictionaries.Add(new ResourceDictionary()
 			{
                 Source = new Uri("pack://application:,,,/MaterialDesignThemes.Wpf;component/Themes/MaterialDesignTheme." + theme + ".xaml", UriKind.Absolute)
