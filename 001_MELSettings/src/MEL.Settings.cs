@@ -424,6 +424,7 @@ namespace MEL.Settings
                 // throwing.
                 reg.DeleteValue("MELauncher", false);
             }
+            reg.Close();
         }
 
 

@@ -17,7 +17,7 @@ namespace MELauncher
     {
         #region Private Variables
 
-        private const string TexModUrl = "http://cdn.launcher-host.example/mel/TexMod.exe";
+        private const string TexModUrl = "https://cdn.launcher-host.example/mel/TexMod.exe";
         private Window owner;
         private LoggerWindow logger;
         private string folder;

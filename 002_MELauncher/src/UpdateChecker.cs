@@ -42,7 +42,7 @@ namespace MELauncher
             {
                 try
                 {
-                     jsonData = JsonData.Load("http://cdn.launcher-host.example/mel/v5/updatev2.json");
+                     jsonData = JsonData.Load("https://cdn.launcher-host.example/mel/v5/updatev2.json");
                      ov = new Version((string)jsonData.Data.melauncher.version);
 
                     Version updaterVersion = new Version((string)jsonData.Data.updater.version);
@@ -67,6 +67,10 @@ namespace MELauncher
 
         private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                return;
+            }
             MessageBox.Show("Updater updated!");
             Run();
         }

@@ -138,7 +138,9 @@ namespace MELauncher
             Assembly assembly = Assembly.GetEntryAssembly();
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(assembly.Location);
 
-            string version = fvi.FileVersion.Trim(new char[] { '.', '0' });
+            //drop a zero build and revision only, e.g. 1.3.0.0 gives 1.3 and 2.10.0.0 gives 2.10
+            System.Version fileVersion = new System.Version(fvi.FileVersion);
+            string version = fileVersion.ToString((fileVersion.Revision > 0) ? 4 : (fileVersion.Build > 0) ? 3 : 2);
 
 
             if (version.Length == 1) { version += ".0"; }
@@ -255,7 +257,7 @@ namespace MELauncher
         /// </summary>
         private void UpdateURLSchemeRegistryEntries()
         {
-            RegistryKey mel = Registry.ClassesRoot.OpenSubKey("MELauncher", true);
+            RegistryKey mel = Registry.ClassesRoot.OpenSubKey("MELauncher");
 
             //Registry doesn't have this URL protocol, it needs to be created first
             //attempt the create the base directories.
@@ -267,6 +269,8 @@ namespace MELauncher
             }
             catch
             {
+                //without the right to write the classes root the URL scheme can't be registered
+                return;
             }
             //Open the creation registry directory
             mel = Registry.ClassesRoot.OpenSubKey("MELauncher", true);
@@ -303,10 +307,11 @@ namespace MELauncher
 
             if (File.Exists("Updater.exe"))
             {
+                File.Delete("Updater.exe.old");
                 File.Move("Updater.exe", "Updater.exe.old");
             }
             WebClient myWebClient = new WebClient();
-            myWebClient.DownloadFile("http://cdn.launcher-host.example/mel/Updater.exe", "Updater.exe");
+            myWebClient.DownloadFile("https://cdn.launcher-host.example/mel/Updater.exe", "Updater.exe");
         }
     }
 }
