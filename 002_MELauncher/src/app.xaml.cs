@@ -142,9 +142,6 @@ namespace MELauncher
             System.Version fileVersion = new System.Version(fvi.FileVersion);
             string version = fileVersion.ToString((fileVersion.Revision > 0) ? 4 : (fileVersion.Build > 0) ? 3 : 2);
 
-
-            if (version.Length == 1) { version += ".0"; }
-
             return version;
 
         }
