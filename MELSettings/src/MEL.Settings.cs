@@ -207,9 +207,9 @@ namespace MEL.Settings
 
                     // Load XML values into variables.
                     XmlNodeList results = doc.GetElementsByTagName("Option");
-                    foreach (XmlNode day in results)
+                    foreach (XmlNode option in results)
                     {
-                        XmlAttributeCollection attributes = day.Attributes;
+                        XmlAttributeCollection attributes = option.Attributes;
                         
                         // Stripped XML attributes from MELauncherSettings.MELVariables and put them into dictionary.
                         StringDictionary dictionary = new StringDictionary();
@@ -366,18 +366,18 @@ namespace MEL.Settings
             MELocation = ml;  ME2Location = m2l; ME3Location = m3l; DRM = drm;
             Theme = theme; Language = lang; CloseOnRun = cor; AOT = aot;
             StartUp = startup;
-            string DS = String.Empty;
+            string drmName = String.Empty;
             
             switch (DRM)
             {
                 case DRMType.Origin:
-                    DS = "Origin";
+                    drmName = "Origin";
                     break;
                 case DRMType.Steam:
-                    DS = "Steam";
+                    drmName = "Steam";
                     break;
                 case DRMType.NULL:
-                    DS = "Unset";
+                    drmName = "Unset";
                     break;
             }
 
@@ -391,10 +391,10 @@ namespace MEL.Settings
             _settings.Add(new Setting() { name = "MELocation", value = MELocation, type="string" });
             _settings.Add(new Setting() { name = "ME2Location", value = ME2Location, type="string" });
             _settings.Add(new Setting() { name = "ME3Location", value = ME3Location, type="string" });
-            // DS stays empty only for a DRMType value outside the three cases; LoadSettings
+            // drmName stays empty only for a DRMType value outside the three cases; LoadSettings
             // ignores any DRMType string other than "Steam", "Origin" or "Unset", leaving DRM
             // unchanged.
-            _settings.Add(new Setting() { name = "DRMType", value = DS, type="enum" });
+            _settings.Add(new Setting() { name = "DRMType", value = drmName, type="enum" });
             _settings.Add(new Setting() { name = "Theme", value = Theme.ToString(), type="enum" });
             _settings.Add(new Setting() { name = "Language", value = Language, type="string" });
             // Boolean.ToString writes "True"/"False" with a capital letter; LoadSettings compares

@@ -18,7 +18,7 @@ namespace MELauncher
         private Version version;
         private Strings strings;
         private JsonData jsonData = null;
-        private Version ov = null;
+        private Version onlineVersion = null;
         private bool startup = false;
         #endregion
 
@@ -43,7 +43,7 @@ namespace MELauncher
                 try
                 {
                      jsonData = JsonData.Load("https://cdn.launcher-host.example/mel/v5/updatev2.json");
-                     ov = new Version((string)jsonData.Data.melauncher.version);
+                     onlineVersion = new Version((string)jsonData.Data.melauncher.version);
 
                     Version updaterVersion = new Version((string)jsonData.Data.updater.version);
                     FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Settings.LauncherSettingsRootDir + "Updater.exe");
@@ -77,12 +77,12 @@ namespace MELauncher
 
         private void Run()
         {
-            if (ov > version)
+            if (onlineVersion > version)
             {
                 string message = string.Format("{0}\n\nCurrent version: {1}\nUpdate version: {2}\n\n{3}",
                     strings.GetString("new_update_heading"),
                         version,
-                        ov.ToString(),
+                        onlineVersion.ToString(),
                         strings.GetString("new_update_footer"));
                 MessageBoxResult result = MessageBox.Show(message, "Update", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (result == MessageBoxResult.Yes)

@@ -150,8 +150,8 @@ namespace MELauncher
         /// </summary>
         private void removeAll()
         {
-            Settings SetSet = Settings.getInstance();
-            SetSet.LoadSettings();
+            Settings settings = Settings.getInstance();
+            settings.LoadSettings();
                 if (File.Exists(Settings.MELocation + "\\Binaries\\TexMod.exe"))
                 {
                     File.Delete(Settings.MELocation + "\\Binaries\\TexMod.exe");
@@ -190,7 +190,7 @@ namespace MELauncher
                     MessageBox.Show(ex.ToString());
                 }
                 //save settings
-                SetSet.SaveSettings("",//MELAPP
+                settings.SaveSettings("",//MELAPP
                     "",//Version 
                     "",//steam location
                     "",//origin location
@@ -210,8 +210,8 @@ namespace MELauncher
         /// </summary>
         private void start()
         {
-            Settings SetSet = Settings.getInstance();
-            SetSet.LoadSettings();
+            Settings settings = Settings.getInstance();
+            settings.LoadSettings();
             Guid guid;
             if (Settings.AppID.Equals(""))
             {
@@ -221,7 +221,7 @@ namespace MELauncher
             {
                 guid = Guid.Parse(Settings.AppID);
             }
-            SetSet.SaveSettings(guid.ToString(),
+            settings.SaveSettings(guid.ToString(),
                 Version,
                 Settings.SteamLocation,
                 Settings.OriginLocation,

@@ -25,7 +25,7 @@ namespace MELauncher
         private MEL.Logger.LoggerWindow logger;
         private DownloaderWindow downloadWindow;
         private string melocation;
-        private string originLocation;
+        private string clientLocation;
 
         #endregion
 
@@ -47,7 +47,7 @@ namespace MELauncher
 
         #region Constructor
 
-        public TexModDownloadWindow(string ol, string ml, MEL.Logger.LoggerWindow logger)
+        public TexModDownloadWindow(string clientLocation, string ml, MEL.Logger.LoggerWindow logger)
         {
             //init window controls
             InitializeComponent();
@@ -89,9 +89,9 @@ namespace MELauncher
                  Topmost = true;
             }
 
-            //set the mass effect location and the origin location.
+            //set the mass effect location and the DRM client location.
             melocation = ml;
-            originLocation = ol;
+            this.clientLocation = clientLocation;
             downloadWindow = new DownloaderWindow(this, logger, melocation);
         }
 
@@ -136,11 +136,11 @@ namespace MELauncher
         /// <param name="e"></param>
         private async void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            var settings = new MetroDialogSettings()
+            var dialogSettings = new MetroDialogSettings()
             {
                 ColorScheme = MetroDialogColorScheme.Accented
             };
-            var result = await DialogManager.ShowMessageAsync(this, strings.GetString("tmAnchorTitle"), strings.GetString("tmAnchorClicked"), MessageDialogStyle.Affirmative, settings);
+            var result = await DialogManager.ShowMessageAsync(this, strings.GetString("tmAnchorTitle"), strings.GetString("tmAnchorClicked"), MessageDialogStyle.Affirmative, dialogSettings);
             if (result == MessageDialogResult.Affirmative)
             {
                 WriteLog("Opening TexMod webpage in default browser");
