@@ -129,13 +129,13 @@ namespace MEL.Settings
         {
             if (System.IO.File.Exists(LauncherSettingsFile))    // Check if new-format settings file exists.
             {
-                JSON.RootObject root = new JSON.RootObject();
+                JSON.RootObject root;
 
                 // Read settings file.
                 using (StreamReader reader = new StreamReader(System.IO.File.Open(LauncherSettingsFile, FileMode.Open, FileAccess.Read)))
                 {
-                    // Replaces the empty RootObject created above; if the file holds JSON without
-                    // a "settings" array, root.settings is null and the loop below throws.
+                    // If the file holds JSON without a "settings" array, root.settings is null and
+                    // the loop below throws.
                     root = new JavaScriptSerializer().Deserialize<JSON.RootObject>(reader.ReadToEnd());
                 }
 

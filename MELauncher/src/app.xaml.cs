@@ -140,9 +140,7 @@ namespace MELauncher
 
             //drop a zero build and revision only, e.g. 1.3.0.0 gives 1.3 and 2.10.0.0 gives 2.10
             System.Version fileVersion = new System.Version(fvi.FileVersion);
-            string version = fileVersion.ToString((fileVersion.Revision > 0) ? 4 : (fileVersion.Build > 0) ? 3 : 2);
-
-            return version;
+            return fileVersion.ToString((fileVersion.Revision > 0) ? 4 : (fileVersion.Build > 0) ? 3 : 2);
 
         }
         /// <summary>
@@ -254,8 +252,6 @@ namespace MELauncher
         /// </summary>
         private void UpdateURLSchemeRegistryEntries()
         {
-            RegistryKey mel = Registry.ClassesRoot.OpenSubKey("MELauncher");
-
             //Registry doesn't have this URL protocol, it needs to be created first
             //attempt the create the base directories.
             try
@@ -270,7 +266,7 @@ namespace MELauncher
                 return;
             }
             //Open the creation registry directory
-            mel = Registry.ClassesRoot.OpenSubKey("MELauncher", true);
+            RegistryKey mel = Registry.ClassesRoot.OpenSubKey("MELauncher", true);
             RegistryKey icon = Registry.ClassesRoot.OpenSubKey(@"MELauncher\DefaultIcon", true);
             RegistryKey cmd = Registry.ClassesRoot.OpenSubKey(@"MELauncher\shell\open\command", true);
 
@@ -291,8 +287,7 @@ namespace MELauncher
 
                 if (o == null || o.ToString().Equals(exe))
                 {
-                    Assembly a = System.Reflection.Assembly.GetExecutingAssembly();
-                    cmd.SetValue("", string.Format("\"{0}\" \"%1\"", a.Location));
+                    cmd.SetValue("", string.Format("\"{0}\" \"%1\"", Assembly.GetExecutingAssembly().Location));
                 }
             }
         }
